@@ -43,7 +43,7 @@ public static class Program
             case "click": Use<Button>(name, button => button.onClick.Invoke()); break;
             case "slide": Use<Slider>(nameBeforeValue, slider => slider.value = Number(words[^1])); break;
             case "select": Use<TMP_Dropdown>(nameBeforeValue, dropdown => dropdown.value = (int)Number(words[^1])); break;
-            case "load": Engine.Open(name); break;
+            case "load": Engine.Open(name); Engine.RunFrame(); break;
             case "look": Look(); break;
             default: Console.WriteLine("Unknown command: " + words[0]); break;
         }
