@@ -79,8 +79,7 @@ public static class Program
             Console.WriteLine($"No active {typeof(T).Name} named {name}");
             return;
         }
-        use(part);
-        Engine.RunFrame();
+        Engine.RunFrame(() => use(part));
     }
 
     static void Look()

@@ -187,8 +187,9 @@ namespace UnityEngine
             SceneManagement.SceneManager.Load(scene, true);
         }
 
-        /// <summary>One frame: 0.02 s of unscaled time.</summary>
-        public static void RunFrame()
+        /// <summary>One frame: 0.02 s of unscaled time. The player's use of the UI, if any, comes after the
+        /// scripts' Start, as the event system handles it.</summary>
+        public static void RunFrame(Action uiInput = null)
         {
             frame++;
             Time.deltaTime = 0.02f * Time.timeScale;
@@ -200,6 +201,7 @@ namespace UnityEngine
                 script.started = true;
                 Call(script, "Start");
             }
+            uiInput?.Invoke();
             if (Time.timeScale > 0)
             {
                 Tick("FixedUpdate");
