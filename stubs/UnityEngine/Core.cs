@@ -272,7 +272,7 @@ namespace UnityEngine
         internal static float time, unscaledTime;
     }
 
-    public enum KeyCode { None, A, D, E, F, Q, S, W, Escape, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { A, D, E, F, Q, S, W, Escape, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     /// <summary>The host holds keys in held, adds a key that goes down to down, and sets mouseDown for a click.</summary>
     public static class Input
