@@ -149,8 +149,8 @@ public class CodeLockDoor : MonoBehaviour
         {
             isPlayerNear = false;
             NoteManager.Instance.HidePrompt();
-            // Leaving the door also closes the panel, which plays the close sound and sets
-            // timeScale back to 1.
+            // Leaving the door also closes the panel if it is open, which plays the close sound and
+            // sets timeScale back to 1.
             ClosePanel();
         }
     }
@@ -183,7 +183,7 @@ public class CodeLockDoor : MonoBehaviour
     
     void ClosePanel()
     {
-        if (codeLockPanel != null)
+        if (codeLockPanel != null && codeLockPanel.activeSelf)
         {
             codeLockPanel.SetActive(false);
             

@@ -116,9 +116,9 @@ public class ShadowAI : MonoBehaviour
         // === ТРЯСКА ЭКРАНА ===
         if (isLightOn && isActive && currentDistance < shakeStartDistance)
         {
-            // Distance is below shakeStartDistance here, so the inner ratio is negative and clamps
-            // to 0, giving full proximity; magnitude is always maxShakeMagnitude.
-            float proximity = Mathf.Clamp01(1f - (Mathf.Clamp01((currentDistance - shakeStartDistance) / (maxDistanceForEffect - shakeStartDistance))));
+            // Proximity grows from 0 at shakeStartDistance to 1 on the player, and the magnitude
+            // with it.
+            float proximity = Mathf.Clamp01(1f - (Mathf.Clamp01(currentDistance / shakeStartDistance)));
             float shakeMagnitude = proximity * maxShakeMagnitude;
 
             if (CameraShake.Instance != null && shakeMagnitude > 0.01f)

@@ -191,7 +191,11 @@ public class GameTests : IDisposable
     public void ShadowOutstaysItsTimeWhileTheLightIsOnAndVanishesWhenItGoesOff()
     {
         GameSettings.shadowSpeed = 0f;
-        Run("load Level1", "press Q", "press F", "wait 13");
+        Run("load Level1", "press Q", "press F", "wait 4.1");
+        Find("Shadow").transform.position = Find("Player").transform.position + new Vector3(4.9f, 0, 0);
+        Run("wait 0.5");
+        Assert.True(Vector2.Distance(Find("Main Camera").transform.position, Find("Player").transform.position) < 0.001f);
+        Run("wait 8.4");
         Assert.Contains("Время вышло!", Log);
         Assert.True(Find<SpriteRenderer>("Shadow").enabled);
         Run("press F");
@@ -221,7 +225,8 @@ public class GameTests : IDisposable
     public void RightCodeOpensTheDoor()
     {
         StartLevel();
-        Run("hold W 1");
+        Run("hold W 1", "hold S 0.5", "hold W 1");
+        Assert.DoesNotContain("Взаимодействие закончено", Log);
         Assert.Equal("Нажми E, чтобы ввести код", Find<TextMeshProUGUI>("PromptText").text);
         Run("press E");
         Assert.NotNull(Find("CodeLockPanel"));
