@@ -118,7 +118,7 @@ public class ShadowAI : MonoBehaviour
         {
             // Proximity grows from 0 at shakeStartDistance to 1 on the player, and the magnitude
             // with it.
-            float proximity = Mathf.Clamp01(1f - (Mathf.Clamp01(currentDistance / shakeStartDistance)));
+            float proximity = Mathf.Clamp01(1f - (currentDistance / shakeStartDistance));
             float shakeMagnitude = proximity * maxShakeMagnitude;
 
             if (CameraShake.Instance != null && shakeMagnitude > 0.01f)
