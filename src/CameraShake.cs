@@ -51,8 +51,7 @@ public class CameraShake : MonoBehaviour
             
             if (cameraFollow != null)
             {
-                Vector3 shake = new Vector3(x, y, 0);
-                cameraFollow.SetShakeOffset(shake);
+                cameraFollow.SetShakeOffset(new Vector3(x, y, 0));
             }
         }
         else if (cameraFollow != null)

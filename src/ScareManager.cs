@@ -142,8 +142,6 @@ public class ScareManager : MonoBehaviour
         // Places the monster on a circle of radius spawnDistance around the player.
         float angle = Random.Range(0f, 360f) * Mathf.Deg2Rad;
         Vector2 direction = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
-        Vector2 spawnPos = (Vector2)player.position + direction * spawnDistance;
-
-        return spawnPos;
+        return (Vector2)player.position + direction * spawnDistance;
     }
 }
